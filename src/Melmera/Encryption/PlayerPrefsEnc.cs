@@ -1,0 +1,14 @@
+using UnityEngine;
+
+namespace Melmera.Encryption
+{
+	/// <summary>
+	/// Player prefs enc.
+	/// </summary>
+	public class PlayerPrefsEnc
+	{
+		public PlayerPrefsEnc ()
+		{
+		}
+	}
+}

@@ -1,0 +1,10 @@
+using UnityEngine;
+
+/// <summary>
+/// Chooses whether a target is disabled or destroyed.
+/// </summary>
+public enum TargetEnabledHandle
+{
+  Disable,
+  Destroy
+}
