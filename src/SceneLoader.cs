@@ -1,6 +1,5 @@
 using System;
 using System.Collections;
-using System.ComponentModel;
 
 using UnityEngine;
 using UnityEngine.SceneManagement;
@@ -239,7 +238,8 @@ public class SceneLoader : Singleton<SceneLoader>
     private void OnLoadFinish()
     {
         // Change to loaded scene
-        SceneManager.SetActiveScene(SceneManager.GetSceneByName(m_targetSceneName));
+        SceneManager.SetActiveScene(string.IsNullOrEmpty(m_targetSceneName) ?
+            SceneManager.GetSceneByBuildIndex(m_targetSceneIndex) : SceneManager.GetSceneByName(m_targetSceneName));
 
         // Stop progress update 
         StopCoroutine("UpdateLoader");

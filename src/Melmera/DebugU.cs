@@ -1,0 +1,29 @@
+using UnityEngine;
+
+namespace Melmera
+{
+	/// <summary>
+	/// The toolkit's log switch: its scripts write to the console only while logLevel is above NONE.
+	/// </summary>
+	public static class DebugU
+	{
+		public enum LogLevel
+		{
+			NONE,
+			ALL
+		}
+
+		/// <summary>
+		/// The current log level; NONE by default.
+		/// </summary>
+		public static LogLevel logLevel = LogLevel.NONE;
+
+		/// <summary>
+		/// Whether logLevel is above NONE;
+		/// </summary>
+		public static bool enabled
+		{
+			get{ return logLevel > LogLevel.NONE; }
+		}
+	}
+}
