@@ -46,6 +46,7 @@ namespace Melmera.GameInternal
 		{
 			m_id = id;
 			m_initialValue = initialValue;
+			m_value = initialValue;
 			m_groupTag = groupTag;
 		}
 
