@@ -45,16 +45,16 @@ public class LetterBox : MonoBehaviour
     // Use this for initialization
     void Start()
     {
-        // Landscape uses 16:10, 16:9 or otherwise 4:3; any other orientation uses the inverse. For
+        // Landscape uses 16:10, 16:9 or otherwise 3:2; any other orientation uses the inverse. For
         // example, a 4:3 screen (1.333) with 16:9 (1.778) trims 0.25, giving a viewport at y 0.125
         // with height 0.75.
         m_aspect = m_orientation == Orientation.Landscape ?
                         m_aspectRation == AspectRatio.Aspect16by10 ? 16f / 10f :
                         m_aspectRation == AspectRatio.Aspect16by9 ? 16f / 9f :
-                        4f / 3f :
+                        3f / 2f :
                      m_aspectRation == AspectRatio.Aspect16by10 ? 10f / 16f :
                         m_aspectRation == AspectRatio.Aspect16by9 ? 9f / 16f :
-                        3f / 4f;
+                        2f / 3f;
 
         // Get the current screen aspect
         float currentScreenAspect = (float)Screen.width / Screen.height;
