@@ -22,22 +22,24 @@ public class TweenColorUGUI : AbsTweener {
 
             if (m_isImage)
                 return m_image.color;
-            else
+            else if (m_text != null)
                 return m_text.color;
+
+            return from;
         }
         set {
             if (!m_chached) Cache();
 
             if (m_isImage)
                 m_image.color = value;
-            else
+            else if (m_text != null)
                 m_text.color = value;
         }
     }
 
     /// <summary>
     /// Looks for an Image first and uses Text only when there is none. With neither, the tween
-    /// disables itself and logs a warning.
+    /// disables itself and logs a warning, and value stays at from.
     /// </summary>
     void Cache () {
         m_chached = true;
