@@ -6,7 +6,7 @@ using Melmera;
 /// the DamperType curve and hands it to OnUpdate, then disables itself at the end.
 /// </summary>
 public abstract class AbsTweener : MonoBehaviour {
-    [SerializeField] protected DamperType m_damperType = DamperType.Linear;
+    [SerializeField] private DamperType m_damperType = DamperType.Linear;
 
     private float m_duration = 1f;
     private float m_factor = 0f;
@@ -48,7 +48,7 @@ public abstract class AbsTweener : MonoBehaviour {
     public abstract void SetEndToCurrentValue ();
 
     void Update () {
-        m_factor += m_duration > 0f ? Time.deltaTime / m_duration : 1f;
+        m_factor += Time.deltaTime / m_duration;
 
         bool isFinished = m_factor >= 1f;
         if (isFinished) m_factor = 1f;
