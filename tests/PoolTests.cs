@@ -22,20 +22,22 @@ public class PoolTests : HostTest
         Coin first = GameObjectPool.Spawn(prefab, new Vector3(1, 0, 0), Quaternion.identity);
         Coin second = GameObjectPool.Spawn(prefab, new Vector3(2, 0, 0), Quaternion.Euler(0, 90, 0));
         Coin third = GameObjectPool.Spawn(prefab.gameObject, new Vector3(3, 0, 0), Quaternion.identity).GetComponent<Coin>();
+        Coin fourth = GameObjectPool.Spawn(prefab);
 
-        Assert.Equal(4, new HashSet<Coin> { prefab, first, second, third }.Count);
+        Assert.Equal(5, new HashSet<Coin> { prefab, first, second, third, fourth }.Count);
         Assert.Equal(new Vector3(2, 0, 0), second.transform.position);
         Assert.Equal(90f, second.transform.eulerAngles.y, 3);
         Assert.All(new[] { first, second, third }, c => Assert.Equal(1, c.spawns));
         Assert.Equal("Coin", second.transform.parent.name);
         Assert.Equal("_GameObjectPools", second.transform.parent.parent.name);
 
-        GameObjectPool.Despawn(second);
-        Assert.Equal(1, second.despawns);
-        Assert.False(second.activeSelf);
+        GameObjectPool.Despawn(first);
+        Assert.Equal(1, first.despawns);
+        Assert.False(first.activeSelf);
 
         Coin again = GameObjectPool.Spawn(prefab, new Vector3(4, 0, 0), Quaternion.identity);
-        Assert.Same(second, again);
+        Assert.Same(first, again);
+        Assert.Equal(5, GameObject.FindObjectsOfType<Coin>().Length);
         Assert.True(again.activeSelf);
         Assert.Equal(2, again.spawns);
         Assert.Equal(new Vector3(4, 0, 0), again.transform.position);

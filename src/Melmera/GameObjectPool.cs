@@ -29,7 +29,8 @@ namespace Melmera
 			}
 
 			/// <summary>
-			/// This will activate the next object in the pool;
+			/// This will activate the next idle object in the pool, going round it from the current index;
+			/// a new clone is created only when every one is busy;
 			/// </summary>
 			/// <param name="pos">The position of the object to be spawned;</param>
 			/// <param name="rotation">The rotation of the object to be spawned;</param>
@@ -37,14 +38,17 @@ namespace Melmera
 			public AbsPoolableGO NextObject(Vector3 pos, Quaternion rotation)
 			{
 				AbsPoolableGO next = null;
-				if(m_len > 0 && !m_pool[m_index].gameObject.activeSelf)
+				for(int i = 0; i < m_len && next == null; i++)
 				{
-					next = m_pool[m_index];
-					next.transform.position = pos;
-					next.transform.rotation = rotation;
+					if(!m_pool[m_index].gameObject.activeSelf)
+					{
+						next = m_pool[m_index];
+						next.transform.position = pos;
+						next.transform.rotation = rotation;
+					}
+					m_index++;
+					if(m_index > m_len - 1)m_index = 0;
 				}
-				m_index++;
-				if(m_index > m_len - 1)m_index = 0;
 				if(next == null)next = CreateInstance(pos, rotation);
 				next.Spawn();
 				return next;
