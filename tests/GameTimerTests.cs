@@ -70,6 +70,22 @@ public class GameTimerTests : HostTest
     }
 
     [Fact]
+    public void ALossFromAboveFullStartsTheRefillClock()
+    {
+        SeedLostStamp("gems", 7, 1000);
+        GameTimerMan manager = new GameObject("timers").AddComponent<GameTimerMan>();
+        manager.CreateTimer("gems", TimeSpan.FromSeconds(300), 5, false);
+        GameTimer gems = manager.GetTimer("gems");
+        Host.Frame(FRAME);
+        Assert.Equal(7, gems.value);
+
+        gems.Add(-4);
+        Frames(60);
+        Assert.Equal(3, gems.value);
+        Assert.InRange(gems.remainingSpan.TotalSeconds, 298, 299);
+    }
+
+    [Fact]
     public void TheManagerRefusesDuplicatesAndDisablesOrReenablesTimers()
     {
         DebugU.logLevel = DebugU.LogLevel.ALL;

@@ -149,7 +149,7 @@ namespace Melmera.Game
 
       // Leaving full starts the refill clock. Losses while already below full keep the earlier
       // timestamp.
-      if (value < 0 && m_value == m_maxValue) m_lostValueTimeStamp = DateTime.UtcNow;
+      if (value < 0 && m_value >= m_maxValue) m_lostValueTimeStamp = DateTime.UtcNow;
 
       m_value += value;
 
