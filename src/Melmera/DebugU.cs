@@ -3,7 +3,7 @@ using UnityEngine;
 namespace Melmera
 {
 	/// <summary>
-	/// The toolkit's log switch: its scripts write to the console only while logLevel is above NONE.
+	/// The toolkit's log level: most of its scripts check it and log only while it is above NONE.
 	/// </summary>
 	public static class DebugU
 	{

@@ -61,7 +61,7 @@ namespace Melmera
 					m_main = FindObjectOfType<PixelPerfectCamera2D>();
 				
 				if(m_main == null)
-					Debug.LogWarning("PixelPerfectCamera2D already exist in the scene");
+					Debug.LogWarning("No PixelPerfectCamera2D found in the scene");
 				
 				return m_main;
 			}
