@@ -37,7 +37,7 @@ public class PoolTests : HostTest
 
         Coin again = GameObjectPool.Spawn(prefab, new Vector3(4, 0, 0), Quaternion.identity);
         Assert.Same(first, again);
-        Assert.Equal(5, GameObject.FindObjectsOfType<Coin>().Length);
+        Assert.Equal(new HashSet<Coin> { prefab, first, second, third, fourth }, new HashSet<Coin>(GameObject.FindObjectsOfType<Coin>()));
         Assert.True(again.activeSelf);
         Assert.Equal(2, again.spawns);
         Assert.Equal(new Vector3(4, 0, 0), again.transform.position);
