@@ -47,7 +47,8 @@ public class LetterBox : MonoBehaviour
     {
         // Landscape uses 16:10, 16:9 or otherwise 3:2; any other orientation uses the inverse. For
         // example, a 4:3 screen (1.333) with 16:9 (1.778) trims 0.25, giving a viewport at y 0.125
-        // with height 0.75.
+        // with height 0.75. A screen wider than the ratio gets bars at the sides instead: a 2:1 screen
+        // with 3:2 gives a viewport at x 0.125 with width 0.75.
         m_aspect = m_orientation == Orientation.Landscape ?
                         m_aspectRation == AspectRatio.Aspect16by10 ? 16f / 10f :
                         m_aspectRation == AspectRatio.Aspect16by9 ? 16f / 9f :
@@ -62,6 +63,9 @@ public class LetterBox : MonoBehaviour
         float letterBoxSize = 1.0f - currentScreenAspect / m_aspect;
 
         // Apply the letterbox aspect fix to the viewport
-        m_targetCamera.rect = new Rect(0, letterBoxSize / 2, 1, 1 - letterBoxSize);
+        if (letterBoxSize < 0)
+            m_targetCamera.rect = new Rect((1 - m_aspect / currentScreenAspect) / 2, 0, m_aspect / currentScreenAspect, 1);
+        else
+            m_targetCamera.rect = new Rect(0, letterBoxSize / 2, 1, 1 - letterBoxSize);
     }
 }

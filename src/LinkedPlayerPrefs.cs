@@ -152,7 +152,7 @@ public class LinkedPlayerPrefs
                 break;
             }
 
-            retVal += " " + PlayerPrefs.GetString(elementKey) + (i < MAXELEMENTS - 1 ? "," : "");
+            retVal += (i > 0 ? ", " : " ") + PlayerPrefs.GetString(elementKey);
         }
 
         retVal += " }";

@@ -62,8 +62,12 @@ public class Singleton<T> : MonoBehaviour where T : MonoBehaviour
         }
         else
         {
-            // if that's this one, return
-            if (m_instance == this) return;
+            // if that's this one, return; it may have been found before its Awake
+            if (m_instance == this)
+            {
+                if (dontDestroy) DontDestroyOnLoad(gameObject);
+                return;
+            }
 
             // check for logs
             if (Melmera.DebugU.logLevel > 0) Debug.Log("Singlenton<" + typeof(T) + "> An instance of " + typeof(T) + " already exist.");

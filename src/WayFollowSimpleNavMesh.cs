@@ -21,6 +21,8 @@ public class WayFollowSimpleNavMesh : AbsWayFollowType {
     /// the agent.
     /// </summary>
     public override void UpdateFunction (Vector3 target, float speed) {
+        if ( navAgent == null ) return;
+
         navAgent.speed = speed;
         navAgent.SetDestination(target);
     }

@@ -19,6 +19,8 @@ public class WayFollowSimpleRigid : AbsWayFollowType {
     }
 
     public override void UpdateFunction (Vector3 target, float speed) {
+        if ( rigid == null ) return;
+
         Vector3 targetDir = target - transform.position;
 
         // Turns toward the target at a rate of five times frame time, then clears pitch and roll

@@ -29,6 +29,7 @@ public class CameraTests : HostTest
         Assert.Equal(8f / 9f, LetterBoxed(Orientation.Landscape, AspectRatio.Aspect3by2, 800, 600).height, 4);
         Assert.Equal(0.9f, LetterBoxed(Orientation.Portrait, AspectRatio.Aspect16by10, 450, 800).height, 4);
         Assert.Equal(0.84375f, LetterBoxed(Orientation.Portrait, AspectRatio.Aspect3by2, 450, 800).height, 4);
+        Assert.Equal(new Rect(0.125f, 0, 0.75f, 1), LetterBoxed(Orientation.Landscape, AspectRatio.Aspect3by2, 1200, 600));
 
         Host.Reset();
         Screen.width = 800;

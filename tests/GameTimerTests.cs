@@ -7,6 +7,13 @@ using Xunit;
 
 public class GameTimerTests : HostTest
 {
+    public class ManagerFinder : MonoBehaviour
+    {
+        public static GameTimerMan found;
+
+        void Awake() { found = GameTimerMan.instance; }
+    }
+
     static void SeedLostStamp(string id, int value, double secondsAgo)
     {
         PlayerPrefs.SetInt(id + "_value", value);
@@ -34,6 +41,15 @@ public class GameTimerTests : HostTest
 
         Assert.Equal(5, manager.GetTimer("lives").value);
         Assert.Equal(TimeSpan.Zero, manager.GetTimer("lives").remainingSpan);
+
+        GameObject.Destroy(manager.gameObject);
+        Host.Frame(FRAME);
+        PlayerPrefs.SetInt("lives_value", 1);
+        PlayerPrefs.SetString("lives_lostValueStamp", "not a date");
+        manager = new GameObject("timers").AddComponent<GameTimerMan>();
+        manager.CreateTimer("lives", TimeSpan.FromSeconds(1), 5, false);
+        Host.Frame(FRAME);
+        Assert.Equal(5, manager.GetTimer("lives").value);
     }
 
     [Fact]
@@ -112,5 +128,22 @@ public class GameTimerTests : HostTest
         Host.Frame(FRAME);
         Assert.True(second == null);
         Assert.Same(manager, GameTimerMan.instance);
+    }
+
+    [Fact]
+    public void AManagerFoundBeforeItWakesStillOutlivesItsScene()
+    {
+        Host.AddScene("Game", () => { });
+        Host.OpenScene("Game");
+        GameObject managers = new GameObject("managers");
+        managers.SetActive(false);
+        managers.AddComponent<ManagerFinder>();
+        GameTimerMan manager = managers.AddComponent<GameTimerMan>();
+        managers.SetActive(true);
+        Assert.Same(manager, ManagerFinder.found);
+
+        UnityEngine.SceneManagement.SceneManager.UnloadScene("Game");
+        Host.Frame(FRAME);
+        Assert.True(manager != null);
     }
 }

@@ -38,7 +38,7 @@ public class GameValuesTests : HostTest
         Assert.Equal(5, GameValues.GetValue("v.coins"));
         GameValues.ResetAllValues();
         Assert.Equal(0, GameValues.GetValue("v.gems"));
-        GameValues.SetData(data);
+        GameValues.SetData(new[] { new GameValues.GVValueData("v.removed", 9) }.Concat(data).ToArray());
         Assert.Equal(100, GameValues.GetValue("v.coins"));
         Assert.Equal(3, GameValues.GetValue("v.gems"));
         Assert.Contains("v.rich", GameValues.ToString());
@@ -69,7 +69,7 @@ public class GameValuesTests : HostTest
         Assert.Contains("a.first", reported);
 
         GameAchievements.ResetAchievements();
-        GameAchievements.SetData(data);
+        GameAchievements.SetData(new[] { new GameAchievements.GAAchievementData("a.removed", true) }.Concat(data).ToArray());
         Assert.True(GameAchievements.GetAchievements().Single(a => a.id == "a.first").achieved);
         Assert.False(both.achieved);
         Assert.Contains("(First[id:a.first  a:True p:100", GameAchievements.ToString());

@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Reflection;
 using Melmera;
 using UnityEngine;
 using Xunit;
@@ -46,6 +47,8 @@ public class PoolTests : HostTest
     [Fact]
     public void DespawnAllThenDestroyPoolsLeavesNoCloneAndASpawnBuildsAFreshPool()
     {
+        typeof(StaticInstance<GameObjectPool>).GetField("m_instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+        GameObjectPool.DestroyPools();
         Coin prefab = new GameObject("Coin").AddComponent<Coin>();
         Coin[] clones = { GameObjectPool.Spawn(prefab), GameObjectPool.Spawn(prefab) };
 

@@ -16,7 +16,7 @@ public class SavedDataTests : HostTest
 
         Assert.Equal(new[] { "ann", "bob", "cy" }, LinkedPlayerPrefs.GetString("names"));
         Assert.Equal("bob", PlayerPrefs.GetString("names_001"));
-        Assert.Equal("LinkedPlayerPrefs(names) { ann, bob, cy, }", LinkedPlayerPrefs.ToString("names"));
+        Assert.Equal("LinkedPlayerPrefs(names) { ann, bob, cy }", LinkedPlayerPrefs.ToString("names"));
 
         LinkedPlayerPrefs.DeleteKey("names");
         Assert.Empty(LinkedPlayerPrefs.GetString("names"));

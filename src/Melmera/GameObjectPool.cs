@@ -174,6 +174,8 @@ namespace Melmera
 		public static void DestroyPools()
 		{
 			Dictionary<AbsPoolableGO, SimpleObjectPool> pools = instance.m_pools;
+			// Nothing was spawned yet, so there is no pool and no container
+			if(pools == null) return;
 			foreach(SimpleObjectPool pool in pools.Values)
 				Object.Destroy(pool);
 

@@ -190,9 +190,13 @@ namespace Melmera.Game
         achievement.SetAchieved (false);
     }
 
+    /// <summary>
+    /// An id that is no longer defined, such as a removed achievement, is skipped.
+    /// </summary>
     private void SetAchievementValue(string id , bool value)
     {
-      m_achievements [id].SetAchieved (value);
+      GAAchievement achievement;
+      if (m_achievements.TryGetValue (id, out achievement)) achievement.SetAchieved (value);
     }
 
     /// <summary>

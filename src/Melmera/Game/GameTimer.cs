@@ -94,12 +94,13 @@ namespace Melmera.Game
         if (m_value < m_maxValue)
         {
           var span = DateTime.UtcNow - m_lostValueTimeStamp;
-          var sec = (int) span.TotalSeconds;
+          var sec = 0;
           try
           {
             // Integer division counts whole intervals only. With a 300 s interval, 650 s elapsed
-            // and multiplier 1, this gives 2 refills.
-            m_passedInterval = (sec / m_intervalSeconds) * m_intervalMultiplier;
+            // and multiplier 1, this gives 2 refills. A span or a count past int fills the value.
+            sec = checked((int) span.TotalSeconds);
+            m_passedInterval = checked((sec / m_intervalSeconds) * m_intervalMultiplier);
           }
           catch (OverflowException)
           {
@@ -230,7 +231,8 @@ namespace Melmera.Game
 
     protected override void Awake ()
     {
-      if(!hasInstance)
+      // The instance may already be this one, found by another script before this Awake
+      if(!hasInstance || m_instance == this)
       {
         InitSinglenton (true);
 

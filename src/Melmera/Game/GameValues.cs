@@ -191,8 +191,8 @@ namespace Melmera.Game
     }
 
     /// <summary>
-    /// Goes through SetValue, so an unknown counter id throws after earlier entries have been
-    /// applied.
+    /// Goes through SetValue. An id that is no longer defined, such as a removed counter, is
+    /// skipped.
     /// </summary>
     public static void SetData (GVValueData[] data)
     {
@@ -203,7 +203,7 @@ namespace Melmera.Game
       for (var i = 0; i < j; i++)
       {
         var entry = data [i];
-        SetValue (entry.counterId, entry.counterValue);
+        if (ContainsCounter (entry.counterId)) SetValue (entry.counterId, entry.counterValue);
       }
     }
 
