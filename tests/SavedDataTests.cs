@@ -42,6 +42,14 @@ public class SavedDataTests : HostTest
         {
         }
         Assert.NotEqual("hello world", other);
+        try
+        {
+            aes.DecryptString(new SimpleAES("fedcba9876543210", "fedcba9876543210").EncryptToString("hello world"));
+        }
+        catch (CryptographicException)
+        {
+        }
+        Assert.Equal("hello world", aes.DecryptString(encrypted));
 
         Assert.Equal(32, SimpleAES.GenerateEncryptionKey().Length);
         Assert.Equal(16, SimpleAES.GenerateEncryptionVector().Length);

@@ -99,8 +99,18 @@ namespace Melmera.Encryption
 			#region Write the decrypted value to the output stream.
 			MemoryStream decryptedStream = new MemoryStream();
 			CryptoStream decryptStream = new CryptoStream(decryptedStream, DecryptorTransform, CryptoStreamMode.Write);
-			decryptStream.Write(EncryptedValue, 0, EncryptedValue.Length);
-			decryptStream.FlushFinalBlock();
+			try
+			{
+				decryptStream.Write(EncryptedValue, 0, EncryptedValue.Length);
+				decryptStream.FlushFinalBlock();
+			}
+			catch (CryptographicException)
+			{
+				// a refused value leaves the decryptor mid-stream: the next value starts afresh
+				DecryptorTransform.Dispose();
+				DecryptorTransform = new RijndaelManaged().CreateDecryptor(m_key, m_iv);
+				throw;
+			}
 
 			decryptedStream.Position = 0;
 			Byte[] decryptedBytes = new Byte[decryptedStream.Length];
