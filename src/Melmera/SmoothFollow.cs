@@ -40,7 +40,7 @@ namespace Melmera
 		{
 			if(!m_target)
 			{
-				if((int)DebugU.logLevel > 0)
+				if(DebugU.logLevel > 0)
 					Debug.LogWarning("There is no target to SmoothFollow");
 
 				enabled = false;

@@ -92,7 +92,7 @@ namespace Melmera
 				
 				if(hasBounds)
 				{
-					var hd = m_camera.orthographicSize * ((float)Screen.width/(float)Screen.height);
+					var hd = m_camera.orthographicSize * ((float)Screen.width/Screen.height);
 					mY = Mathf.Clamp(mY, m_bounds.min.x + hd, m_bounds.max.x - hd);
 					mX = Mathf.Clamp(mX, m_bounds.min.y + m_camera.orthographicSize, m_bounds.max.y - m_camera.orthographicSize);
 				}

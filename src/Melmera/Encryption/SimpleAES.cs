@@ -186,9 +186,9 @@ namespace Melmera.Encryption
 			for (int i = 0; i <= byteArr.GetUpperBound(0); i++)
 			{
 				val = byteArr[i];
-				if (val < (byte)10)
+				if (val < 10)
 					tempStr += "00" + val.ToString();
-				else if (val < (byte)100)
+				else if (val < 100)
 					tempStr += "0" + val.ToString();
 				else
 					tempStr += val.ToString();

@@ -15,7 +15,7 @@ namespace Melmera.GameInternal
     /// counter at 10 this gives 0.25. It ignores the operation, so a "lesser than" goal still reads
     /// as climbing toward the goal value.
     /// </summary>
-    public float progress { get { return Mathf.Clamp01((float) m_counter.value / (float) m_achieveValue); } }
+    public float progress { get { return Mathf.Clamp01((float) m_counter.value / m_achieveValue); } }
     public bool achieved
     {
       get
