@@ -27,7 +27,7 @@ public class CrossInputHandler : MonoBehaviour
             }
 
             // An instance must exitst in the scene
-            if (m_instance == null && Melmera.DebugU.logLevel > 0)
+            if (m_instance == null && Melmera.DebugU.logLevel > Melmera.DebugU.LogLevel.NONE)
             {
                 // Log to console that there's no 
                 // input handler instance in the scene

@@ -32,7 +32,7 @@ public class LetterBox : MonoBehaviour
         if (!m_targetCamera)
         {
             // Debug log an error, destroy component
-            if (Melmera.DebugU.logLevel > 0)
+            if (Melmera.DebugU.logLevel > Melmera.DebugU.LogLevel.NONE)
             {
                 // For more log level
                 Debug.LogWarning("No camare has been found.");

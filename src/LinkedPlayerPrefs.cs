@@ -107,8 +107,7 @@ public class LinkedPlayerPrefs
         for (int i = 0; i < MAXELEMENTS - 1; i++)
         {
             // Slot i takes the value of slot i+1 for i from 0 to 8, then slot 9 gets the new
-            // value; [a..j] plus k becomes [b..j, k]. The literal 9 below matches MAXELEMENTS - 1,
-            // so both must change together.
+            // value; [a..j] plus k becomes [b..j, k].
             string elementKey = key + "_" + i.ToString(DNUMBER);
             string elementKeyNext = key + "_" + (i + 1).ToString(DNUMBER);
 
@@ -126,7 +125,7 @@ public class LinkedPlayerPrefs
         }
 
         // Replace the last element with the new value
-        PlayerPrefs.SetString(key + "_" + 9.ToString(DNUMBER), value);
+        PlayerPrefs.SetString(key + "_" + (MAXELEMENTS - 1).ToString(DNUMBER), value);
     }
 
     /// <summary>

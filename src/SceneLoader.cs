@@ -367,7 +367,7 @@ public class SceneLoader : Singleton<SceneLoader>
         {
             // Loading the loader scene through itself is refused, since the cycle always loads
             // LOADERLEVEL first.
-            if (Melmera.DebugU.logLevel > 0)
+            if (DebugU.logLevel > DebugU.LogLevel.NONE)
                 Debug.LogError("Invalid operation, you can't call the Loader to load the Loader scene;");
             return;
         }
@@ -399,7 +399,7 @@ public class SceneLoader : Singleton<SceneLoader>
         }
         else
         {
-            if (Melmera.DebugU.logLevel > 0)
+            if (DebugU.logLevel > DebugU.LogLevel.NONE)
                 Debug.LogError("Scene index to be loaded is out of range;");
         }
     }
@@ -416,7 +416,7 @@ public class SceneLoader : Singleton<SceneLoader>
         // Check if there is an already a load operation
         if (m_loading)
         {
-            if (Melmera.DebugU.logLevel > 0)
+            if (DebugU.logLevel > DebugU.LogLevel.NONE)
             {
                 Debug.LogWarning("There is another Loader operation running and another can't be started;");
             }

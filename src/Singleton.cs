@@ -29,7 +29,7 @@ public class Singleton<T> : MonoBehaviour where T : MonoBehaviour
                 m_instance = (T)FindObjectOfType(typeof(T));
 
                 // Check if the instance is not found
-                if (!hasInstance && Melmera.DebugU.logLevel > 0)
+                if (!hasInstance && Melmera.DebugU.logLevel > Melmera.DebugU.LogLevel.NONE)
                 {
                     // log a warning
                     Debug.LogWarning("Singlenton<" + typeof(T) + "> An instance of " + typeof(T) + " is needed in the scene, but there is none.");
@@ -70,7 +70,7 @@ public class Singleton<T> : MonoBehaviour where T : MonoBehaviour
             }
 
             // check for logs
-            if (Melmera.DebugU.logLevel > 0) Debug.Log("Singlenton<" + typeof(T) + "> An instance of " + typeof(T) + " already exist.");
+            if (Melmera.DebugU.logLevel > Melmera.DebugU.LogLevel.NONE) Debug.Log("Singlenton<" + typeof(T) + "> An instance of " + typeof(T) + " already exist.");
 
             // Destroy this self
             Destroy(gameObject);

@@ -12,7 +12,7 @@ namespace Melmera
 			width
 		}
 		
-		[SerializeField] BasedOn m_basedOn = 0;
+		[SerializeField] BasedOn m_basedOn = BasedOn.height;
 		[SerializeField] Vector2 m_nativeResolution = new Vector2(240, 160);
 		[SerializeField] float m_scale = 1f;
 		[SerializeField] float m_pixelsToUnits = 1f;

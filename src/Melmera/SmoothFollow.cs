@@ -40,7 +40,7 @@ namespace Melmera
 		{
 			if(!m_target)
 			{
-				if(DebugU.logLevel > 0)
+				if(DebugU.logLevel > DebugU.LogLevel.NONE)
 					Debug.LogWarning("There is no target to SmoothFollow");
 
 				enabled = false;

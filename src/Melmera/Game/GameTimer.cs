@@ -56,7 +56,7 @@ namespace Melmera.Game
     {
       if(m_initialized)
       {
-        if (DebugU.logLevel > 0) Debug.LogWarning ("GameTimer is already initialized");
+        if (DebugU.logLevel > DebugU.LogLevel.NONE) Debug.LogWarning ("GameTimer is already initialized");
         return this;
       }
 
@@ -77,7 +77,7 @@ namespace Melmera.Game
 
       m_initialized = true;
 
-      if (DebugU.logLevel > 0) Debug.Log ("GameTimer(" + m_id + ") Initialized;");
+      if (DebugU.logLevel > DebugU.LogLevel.NONE) Debug.Log ("GameTimer(" + m_id + ") Initialized;");
 
       return this;
     }
@@ -118,7 +118,7 @@ namespace Melmera.Game
             m_remainingSpan = default(TimeSpan);
           }
 
-          if (DebugU.logLevel > 0) Debug.Log (m_id + ": it's been " + span + " since value dropped from full (now " + m_value + "). " + m_passedInterval + " reloads. Left: " + value +
+          if (DebugU.logLevel > DebugU.LogLevel.NONE) Debug.Log (m_id + ": it's been " + span + " since value dropped from full (now " + m_value + "). " + m_passedInterval + " reloads. Left: " + value +
           ". next reload:" + m_remainingSpan + " s.");
         }
 
@@ -130,7 +130,7 @@ namespace Melmera.Game
     {
       SaveData ();
 
-      if (DebugU.logLevel > 0) Debug.Log (m_id + ";Value changed: " + (m_value - value) + " + " + value + " = " + m_value + " passed:" + m_passedInterval + " value:" + this.value);
+      if (DebugU.logLevel > DebugU.LogLevel.NONE) Debug.Log (m_id + ";Value changed: " + (m_value - value) + " + " + value + " = " + m_value + " passed:" + m_passedInterval + " value:" + this.value);
     }
 
     private void OnEnable ()
@@ -265,14 +265,14 @@ namespace Melmera.Game
     public void DisableTimer (string id)
     {
       if (m_timers.ContainsKey (id)) m_timers [id].enabled = false;
-      else if (DebugU.logLevel > 0) Debug.LogError ("GameTimer(" + id + ") don't exist");
+      else if (DebugU.logLevel > DebugU.LogLevel.NONE) Debug.LogError ("GameTimer(" + id + ") don't exist");
     }
 
     public void CreateTimer (string id, TimeSpan interval, int maxValue, bool forceMax)
     {
       if (m_timers.ContainsKey (id))
       {
-        if (DebugU.logLevel > 0) Debug.LogError("GameTimer with id(" + id + ") already exists");
+        if (DebugU.logLevel > DebugU.LogLevel.NONE) Debug.LogError("GameTimer with id(" + id + ") already exists");
         return;
       }
       
