@@ -51,19 +51,19 @@ namespace Melmera
 			}
 		}
 
-		void FindAnimationControllers(Animator obj)
+		void FindAnimationControllers(Animator animator)
 		{
-			MonoBehaviour[] mogos = obj.GetComponents<MonoBehaviour>();
-			int len = mogos.Length;
+			MonoBehaviour[] behaviours = animator.GetComponents<MonoBehaviour>();
+			int len = behaviours.Length;
 			
 			for(int i = 0; i < len; i++)
 			{
-				if(mogos[i] is IAnimationController)
+				if(behaviours[i] is IAnimationController)
 				{
 					if(m_controllers == null)
 						m_controllers = new List<IAnimationController>();
 
-					m_controllers.Add(mogos[i] as IAnimationController);
+					m_controllers.Add(behaviours[i] as IAnimationController);
 				}
 			}
 

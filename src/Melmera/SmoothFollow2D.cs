@@ -68,36 +68,36 @@ namespace Melmera
 		
 		public void LateUpdate()
 		{
-			float mY = m_t.position.x;
-			float mX = m_t.position.y;
+			float x = m_t.position.x;
+			float y = m_t.position.y;
 			
 			if(isFollowing)
 			{
 				if(m_smooth)
 				{
-					if(Mathf.Abs(mY - m_target.position.x) > m_margin.x)
+					if(Mathf.Abs(x - m_target.position.x) > m_margin.x)
 					{
-						mY = Mathf.Lerp(mY, m_target.position.x, m_smoothSpeed.x * Time.deltaTime);
+						x = Mathf.Lerp(x, m_target.position.x, m_smoothSpeed.x * Time.deltaTime);
 					}
-					if(Mathf.Abs(mX - m_target.position.y) > m_margin.y)
+					if(Mathf.Abs(y - m_target.position.y) > m_margin.y)
 					{
-						mX = Mathf.Lerp(mX, m_target.position.y, m_smoothSpeed.y * Time.deltaTime);
+						y = Mathf.Lerp(y, m_target.position.y, m_smoothSpeed.y * Time.deltaTime);
 					}
 				}
 				else
 				{
-					mY = m_target.position.x;
-					mX = m_target.position.y;
+					x = m_target.position.x;
+					y = m_target.position.y;
 				}
 				
 				if(hasBounds)
 				{
-					var hd = m_camera.orthographicSize * ((float)Screen.width/Screen.height);
-					mY = Mathf.Clamp(mY, m_bounds.min.x + hd, m_bounds.max.x - hd);
-					mX = Mathf.Clamp(mX, m_bounds.min.y + m_camera.orthographicSize, m_bounds.max.y - m_camera.orthographicSize);
+					var halfWidth = m_camera.orthographicSize * ((float)Screen.width/Screen.height);
+					x = Mathf.Clamp(x, m_bounds.min.x + halfWidth, m_bounds.max.x - halfWidth);
+					y = Mathf.Clamp(y, m_bounds.min.y + m_camera.orthographicSize, m_bounds.max.y - m_camera.orthographicSize);
 				}
 				
-				m_t.position = new Vector3(mY, mX, z);
+				m_t.position = new Vector3(x, y, z);
 			}
 		}
 		
