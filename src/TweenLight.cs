@@ -1,5 +1,7 @@
-[UnityEngine.AddComponentMenu("Melmera/Tween/Tween Light")]
-[UnityEngine.RequireComponent(typeof(UnityEngine.Light))]
+using UnityEngine;
+
+[AddComponentMenu("Melmera/Tween/Tween Light")]
+[RequireComponent(typeof(Light))]
 
 
 public class TweenLight : AbsTweener {
@@ -7,14 +9,14 @@ public class TweenLight : AbsTweener {
     /*
      *  Atributes
      */
-    [UnityEngine.RangeAttribute(0f, 8f)]
+    [Range(0f, 8f)]
     public float from = 1.0f;
 
-    [UnityEngine.RangeAttribute(0f, 8f)]
+    [Range(0f, 8f)]
     public float to = 1.0f;
     private bool m_chached = false;
 
-    private UnityEngine.Light m_light = null;
+    private Light m_light = null;
 
     public float value {
         get {
@@ -35,7 +37,7 @@ public class TweenLight : AbsTweener {
 
     private void Cache () {
         m_chached = true;
-        m_light = GetComponent<UnityEngine.Light>();
+        m_light = GetComponent<Light>();
     }
                 
 
@@ -44,13 +46,13 @@ public class TweenLight : AbsTweener {
     /// in the inspector.
     /// </summary>
     protected override void OnUpdate (float factor, bool isFinished) {
-        this.value = UnityEngine.Mathf.Lerp(from, to, factor);
+        this.value = Mathf.Lerp(from, to, factor);
     }
 
     /*
      *  Methods
      */
-    static public AbsTweener Begin (UnityEngine.GameObject go, float duration, float value) {
+    static public AbsTweener Begin (GameObject go, float duration, float value) {
         TweenLight tween = Begin<TweenLight>(go, duration);
         tween.from = tween.value;
         tween.to = value;
@@ -66,12 +68,10 @@ public class TweenLight : AbsTweener {
 
     public override void SetStartToCurrentValue () {
         from = value;
-        return;
     }
         
 
     public override void SetEndToCurrentValue () {
         to = value;
-        return;
     }
 }

@@ -1,12 +1,14 @@
-[UnityEngine.RequireComponent(typeof(UnityEngine.Transform))]
-[UnityEngine.AddComponentMenu("Melmera/Tween/Tween PositionU")]
+using UnityEngine;
+
+[RequireComponent(typeof(Transform))]
+[AddComponentMenu("Melmera/Tween/Tween PositionU")]
 
 
 public class TweenPositionU : AbsTweener {
 
-    UnityEngine.Transform mTrans;
+    Transform mTrans;
 
-    public UnityEngine.Transform cachedTransform { 
+    public Transform cachedTransform { 
         get {
             if ( this.mTrans == null ) {
                 this.mTrans = base.transform;
@@ -16,15 +18,15 @@ public class TweenPositionU : AbsTweener {
         }
     }
 
-    public UnityEngine.Vector3 from;
-    public UnityEngine.Vector3 to;
+    public Vector3 from;
+    public Vector3 to;
     public bool worldSpace;
 
     /// <summary>
     /// worldSpace chooses between world position and position relative to the parent. from and to
     /// are read in whichever space is active when they are captured.
     /// </summary>
-    public UnityEngine.Vector3 value {
+    public Vector3 value {
         get {
             if ( !this.worldSpace )
                 return this.cachedTransform.localPosition;
@@ -44,14 +46,13 @@ public class TweenPositionU : AbsTweener {
         // The blend is not clamped, so a factor above 1 overshoots: from 0, to 10 and factor 1.2
         // give 12.
         this.value = this.from * (1f - factor) + this.to * factor;
-        return;
     }
 
 
     /// <summary>
     /// This overload keeps the tween's existing worldSpace setting.
     /// </summary>
-    static public TweenPositionU Begin (UnityEngine.GameObject go, float duration, UnityEngine.Vector3 pos) {
+    static public TweenPositionU Begin (GameObject go, float duration, Vector3 pos) {
         TweenPositionU tween = Begin<TweenPositionU>(go, duration);
         tween.from = tween.value;
         tween.to = pos;
@@ -65,7 +66,7 @@ public class TweenPositionU : AbsTweener {
     }
 
 
-    static public TweenPositionU Begin (UnityEngine.GameObject go, float duration, UnityEngine.Vector3 pos, bool worldSpace) {
+    static public TweenPositionU Begin (GameObject go, float duration, Vector3 pos, bool worldSpace) {
         TweenPositionU tween = Begin<TweenPositionU>(go, duration);
         // worldSpace is set before reading value, so from is captured in the same space that pos
         // is given in.
@@ -82,31 +83,27 @@ public class TweenPositionU : AbsTweener {
     }
 
 
-    [UnityEngine.ContextMenu ("Set 'From' to current value")]
+    [ContextMenu ("Set 'From' to current value")]
     public override void SetStartToCurrentValue () {
         this.from = this.value;
-        return;
     }
 
 
-    [UnityEngine.ContextMenu ("Set 'To' to current value")]
+    [ContextMenu ("Set 'To' to current value")]
     public override void SetEndToCurrentValue () {
         this.to = this.value; 
-        return;
     }
 
 
-    [UnityEngine.ContextMenu ("Assume value of 'From'")]
+    [ContextMenu ("Assume value of 'From'")]
     void SetCurrentValueToStart () {
         this.value = this.from;
-        return;
     }
 
 
-    [UnityEngine.ContextMenu ("Assume value of 'To'")]
+    [ContextMenu ("Assume value of 'To'")]
     void SetCurrentValueToEnd () {
         this.value = this.to;
-        return;
     }
 
 }
